@@ -1,0 +1,19 @@
+using Valnovik.Mobile.ViewModels;
+using Xamarin.Forms;
+
+namespace Valnovik.Mobile.Pages
+{
+	public partial class SearchByNamePage : SearchPage
+	{
+		public SearchByNamePage()
+		{
+			InitializeComponent();
+			// The property name pageHandler must match the view model's constructor parameter it
+			// fills.
+			_viewModel = DependencyContainer.Get<SearchByNameViewModel>(new { pageHandler = new PageViewModelHandler(this) });
+			BindingContext = _viewModel;
+			IsSearchBarVisible = true;
+			IsPullToRefreshEnabled = false;
+		}
+	}
+}

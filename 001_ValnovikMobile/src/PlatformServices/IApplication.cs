@@ -1,0 +1,10 @@
+namespace Valnovik.Mobile.PlatformServices
+{
+    public interface IApplication
+    {
+        /// <summary>
+        /// Returns the app version as text.
+        /// </summary>
+        string GetVersion();
+    }
+}

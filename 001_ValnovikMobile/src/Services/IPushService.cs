@@ -1,0 +1,10 @@
+namespace Valnovik.Mobile.Services
+{
+    public interface IPushService
+    {
+        /// <summary>
+        /// Starts push registration and returns nothing to the caller.
+        /// </summary>
+        void Register();
+    }
+}
