@@ -1,6 +1,7 @@
 using System.Linq;
 using Plugin.Geolocator.Abstractions;
 using Xamarin.Forms.Maps;
+using Position = Xamarin.Forms.Maps.Position;
 
 namespace Valnovik.Mobile.Extensions
 {
@@ -16,7 +17,7 @@ namespace Valnovik.Mobile.Extensions
 		/// Centers on the bounding box of the pins and the user's location. With nothing to show
 		/// the map does not move; with one point it zooms to a one-mile radius.
 		/// </summary>
-		public static void ZoomToFitPins(this Map map, Position? userLocation)
+		public static void ZoomToFitPins(this Map map, Position? userLocation = null)
 		{
 			var locations = map.Pins.Select(m => m.Position).ToList();
 

@@ -10,6 +10,7 @@ using Newtonsoft.Json;
 using Valnovik.Mobile.Services;
 using Valnovik.Mobile.Types;
 using WhiteLabel.Shared.DTOs;
+using ApplicationException = Valnovik.Mobile.Types.ApplicationException;
 
 namespace Valnovik.Mobile.Net
 {
@@ -33,7 +34,7 @@ namespace Valnovik.Mobile.Net
 		{
 			// Request paths are relative with no leading slash, so they resolve under this base
 			// including the trailing "api/customer/" segment.
-			SharedClient.BaseAddress = new Uri("https://api.example/api/customer/");
+			SharedClient.BaseAddress = new Uri(Environment.GetEnvironmentVariable("VALNOVIK_API_URL") ?? "https://api.example/api/customer/");
 			SharedClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
 			SharedClient.Timeout = TimeSpan.FromSeconds(30);
 		}

@@ -10,6 +10,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Xamarin.Forms.Xaml;
 using static Plugin.DeviceInfo.CrossDeviceInfo;
+using ListView = Xamarin.Forms.ListView;
 
 namespace Valnovik.Mobile.Pages
 {

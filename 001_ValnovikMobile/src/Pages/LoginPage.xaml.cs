@@ -20,7 +20,7 @@ namespace Valnovik.Mobile.Pages
 
             _complete = complete;
 
-            _viewModel = DependencyContainer.Get<LoginViewModel>(new Argument<PageViewModelHandler>(new PageViewModelHandler(this)));
+            _viewModel = DependencyContainer.Get<LoginViewModel>(new TypedParameter<PageViewModelHandler>(new PageViewModelHandler(this)));
             _viewModel.VerificationCodeRequested += OnVerificationCodeRequested;
             _viewModel.VerificationCodeValidated += OnVerificationCodeValidated;
             _viewModel.UserProfileSet += OnUserProfileSet;

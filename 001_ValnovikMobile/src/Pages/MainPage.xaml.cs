@@ -1,6 +1,5 @@
 using Valnovik.Mobile.Helpers;
 using Valnovik.Mobile.PlatformServices;
-using Valnovik.Mobile.ViewModels.Base;
 using Xamarin.Forms;
 
 namespace Valnovik.Mobile.Pages

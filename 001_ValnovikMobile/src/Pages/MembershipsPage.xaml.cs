@@ -7,6 +7,8 @@ using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Valnovik.Mobile.Services;
 using Valnovik.Mobile.ViewModels;
 using Device = Xamarin.Forms.Device;
+using NavigationPage = Xamarin.Forms.NavigationPage;
+using Page = Xamarin.Forms.Page;
 using Resource = Valnovik.Mobile.Resources;
 
 namespace Valnovik.Mobile.Pages

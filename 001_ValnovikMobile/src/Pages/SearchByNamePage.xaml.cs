@@ -8,9 +8,9 @@ namespace Valnovik.Mobile.Pages
 		public SearchByNamePage()
 		{
 			InitializeComponent();
-			// The property name pageHandler must match the view model's constructor parameter it
+			// The property name handler must match the view model's constructor parameter it
 			// fills.
-			_viewModel = DependencyContainer.Get<SearchByNameViewModel>(new { pageHandler = new PageViewModelHandler(this) });
+			_viewModel = DependencyContainer.Get<SearchByNameViewModel>(new { handler = new PageViewModelHandler(this) });
 			BindingContext = _viewModel;
 			IsSearchBarVisible = true;
 			IsPullToRefreshEnabled = false;

@@ -8,7 +8,7 @@ namespace Valnovik.Mobile.Pages
 		public SearchNearbyPage()
 		{
 			InitializeComponent();
-			_viewModel = DependencyContainer.Get<SearchNearbyViewModel>(new { pageHandler = new PageViewModelHandler(this) });
+			_viewModel = DependencyContainer.Get<SearchNearbyViewModel>(new { handler = new PageViewModelHandler(this) });
 			BindingContext = _viewModel;
 			IsSearchBarVisible = false;
 			IsPullToRefreshEnabled = true;

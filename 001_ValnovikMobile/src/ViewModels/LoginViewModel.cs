@@ -134,7 +134,7 @@ namespace Valnovik.Mobile.ViewModels
         {
             await Task.Run (async () =>
             {
-                using (new BusyScope (this, disableInteractable: true))
+                using (new BusyScope (this, setBusy: true))
                 {
                     // Checked before any network call so an invalid number sends no SMS.
                     if (!ValidatePhoneNumber ())
@@ -173,7 +173,7 @@ namespace Valnovik.Mobile.ViewModels
                     return;
                 }
 
-                using (new BusyScope (this, disableInteractable: true))
+                using (new BusyScope (this, setBusy: true))
                 {
                     // Run.SafelyAsync returns false on failure, which skips the event so the
                     // screen does not move on.
@@ -192,7 +192,7 @@ namespace Valnovik.Mobile.ViewModels
         {
             await Task.Run (async () =>
             {
-                using (new BusyScope (this, disableInteractable: true))
+                using (new BusyScope (this, setBusy: true))
                 {
                     if (!await Run.SafelyAsync (SetUserProfileTask)) { return; }
                 }

@@ -7,7 +7,6 @@ using Valnovik.Mobile.Services;
 using Valnovik.Mobile.Types;
 using Humanizer;
 using WhiteLabel.Shared.DTOs;
-using Valnovik.Mobile.Utilities;
 using Valnovik.Mobile.Data;
 
 namespace Valnovik.Mobile.ViewModels

@@ -7,8 +7,8 @@ using Valnovik.Mobile.Services;
 using Valnovik.Mobile.Types;
 using Humanizer;
 using WhiteLabel.Shared.DTOs;
-using Valnovik.Mobile.Utilities;
 using Valnovik.Mobile.Data;
+using ApplicationException = Valnovik.Mobile.Types.ApplicationException;
 
 namespace Valnovik.Mobile.ViewModels
 {

@@ -15,7 +15,7 @@ namespace Valnovik.Mobile.Views
             InitializeComponent();
 
             ViewModel = DependencyContainer.Get<InfoViewModel>(
-                new Invocation<MembershipData>(membership));
+                new TypedParameter<MembershipData>(membership));
 
             BindingContext = ViewModel;
 

@@ -8,7 +8,6 @@ using Valnovik.Mobile.ViewModels;
 
 namespace Valnovik.Mobile.Views
 {
-    [XamlFilePath("Views/OffersView.xaml")]
     public partial class OffersView : MembershipDetailChildView<OffersViewModel>
     {
         public OffersView(MembershipData membership) : base()

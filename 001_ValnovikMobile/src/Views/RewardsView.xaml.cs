@@ -7,7 +7,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Valnovik.Mobile.Views
 {
-    [XamlFilePath("Views/RewardsView.xaml")]
     public partial class RewardsView : MembershipDetailChildView<RewardsViewModel>
     {       
         private readonly int _merchantId;

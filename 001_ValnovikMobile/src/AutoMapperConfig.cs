@@ -1,0 +1,17 @@
+using AutoMapper;
+using Valnovik.Mobile.Data.Models;
+using WhiteLabel.Shared.DTOs;
+
+namespace Valnovik.Mobile
+{
+    public static class AutoMapperConfig
+    {
+        /// <summary>
+        /// Maps the server's DTOs onto the local models for the static Mapper.
+        /// </summary>
+        public static void Initialize()
+        {
+            Mapper.Initialize(cfg => cfg.CreateMap<Notification, NotificationData>());
+        }
+    }
+}

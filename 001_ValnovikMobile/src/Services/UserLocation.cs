@@ -1,0 +1,8 @@
+namespace Valnovik.Mobile.Services
+{
+    public class UserLocation
+    {
+        public double Latitude { get; set; }
+        public double Longitude { get; set; }
+    }
+}
