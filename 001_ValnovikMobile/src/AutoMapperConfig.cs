@@ -11,6 +11,9 @@ namespace Valnovik.Mobile
         /// </summary>
         public static void Initialize()
         {
+            // App can be created again in the same process, and the static Mapper takes one
+            // Initialize only, so it is reset first.
+            Mapper.Reset();
             Mapper.Initialize(cfg => cfg.CreateMap<Notification, NotificationData>());
         }
     }

@@ -45,7 +45,7 @@ namespace Valnovik.Mobile.Data
 
         /// <summary>
         /// One transaction for the whole batch. INSERT OR REPLACE keys on Id, so a known
-        /// notification is overwritten rather than duplicated.
+        /// notification is overwritten rather than duplicated, and keeps its IsDeleted flag.
         /// </summary>
         public async Task UpdateNotificationsAsync(ICollection<NotificationData> notifications)
         {
@@ -54,14 +54,16 @@ namespace Valnovik.Mobile.Data
                     [{1}], 
                     [{2}], 
                     [{3}], 
-                    [{4}]
+                    [{4}],
+                    [{5}]
                 ) 
-                VALUES (?, ?, ?, ?)",
+                VALUES (?, ?, ?, ?, (SELECT [{5}] FROM [{0}] WHERE [{1}] = ?))",
                 nameof(NotificationData),
                 nameof(NotificationData.Id),
                 nameof(NotificationData.MerchantId),
                 nameof(NotificationData.Message),
-                nameof(NotificationData.DateSent));
+                nameof(NotificationData.DateSent),
+                nameof(NotificationData.IsDeleted));
 
             await Store.RunInTransactionAsync(conn =>
             {
