@@ -8,11 +8,8 @@ namespace Microsoft.AppCenter
 {
 	public static class AppCenter
 	{
-		public static bool Configured { get; private set; }
-
 		public static void Start(string appSecret, params Type[] services)
 		{
-			Configured = true;
 			Console.WriteLine($"[analytics] started: {string.Join(", ", services.Select(m => m.Name))}");
 		}
 

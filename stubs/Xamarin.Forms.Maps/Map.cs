@@ -49,7 +49,7 @@ namespace Xamarin.Forms.Maps
 
 		public Position(double latitude, double longitude)
 		{
-			Latitude = Math.Min(Math.Max(latitude, -90.0), 90.0);
+			Latitude = latitude;
 			Longitude = longitude;
 		}
 	}
@@ -63,8 +63,6 @@ namespace Xamarin.Forms.Maps
 		public Position Center { get; }
 		public double LatitudeDegrees { get; }
 		public double LongitudeDegrees { get; }
-
-		public Distance Radius => Distance.FromMeters(Math.Min(LatitudeDegrees, LongitudeDegrees) * MetersPerDegree / 2);
 
 		public MapSpan(Position center, double latitudeDegrees, double longitudeDegrees)
 		{
@@ -92,14 +90,12 @@ namespace Xamarin.Forms.Maps
 
 		public double Meters { get; }
 		public double Miles => Meters / MetersPerMile;
-		public double Kilometers => Meters / 1000.0;
 
 		public Distance(double meters)
 		{
 			Meters = meters;
 		}
 
-		public static Distance FromMeters(double meters) => new Distance(meters);
 		public static Distance FromMiles(double miles) => new Distance(miles * MetersPerMile);
 	}
 }
