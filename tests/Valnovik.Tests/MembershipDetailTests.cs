@@ -27,6 +27,12 @@ namespace Valnovik.Tests
 			var rewards = (RewardsViewModel)TestApp.Invoke(() => Tab<RewardsView>(page).BindingContext);
 			Assert.Equal(0, TestApp.Invoke(() => rewards.PointBalance));
 
+			// A page shown over the detail and closed again leaves its tabs listening.
+			TestApp.Tap(TestApp.Invoke(() => TestApp.Descendants(Tab<RewardsView>(page)).OfType<StackLayout>().Last(m => m.GestureRecognizers.Count > 0)));
+			TestApp.WaitFor(() => TestApp.TopPage() is RewardsLeaderboardPage, "the leaderboard");
+			TestApp.Invoke(() => Application.Current.MainPage.SendBackButtonPressed());
+			TestApp.WaitFor(() => TestApp.TopPage() == page, "the detail again");
+
 			// The member earns points at the merchant, then pulls to refresh.
 			DependencyContainer.Get<IApiClient>().ClaimPointsFromQrAsync("QR-COFFEE-25").GetAwaiter().GetResult();
 			TestApp.Invoke(() => page.FindByName<Refractored.XamForms.PullToRefresh.PullToRefreshLayout>("RefreshLayout").RefreshCommand.Execute(null));

@@ -80,6 +80,24 @@ namespace Valnovik.Tests
 			TestApp.Invoke(() => settingsPage.FindByName<TableSection>("NotificationsSection").OfType<ImageSwitchCell>().First(m => m.Text == "Owyhee Taproom").On = false);
 			TestApp.WaitFor(() => !TestApp.User(phone).Memberships[3].NotificationsEnabled, "the setting on the server");
 
+			// With the API down a flip goes back once, to the value the server accepted, and stays.
+			var owyhee = TestApp.Invoke(() => settingsPage.FindByName<TableSection>("NotificationsSection").OfType<ImageSwitchCell>().First(m => m.Text == "Owyhee Taproom"));
+			var toggles = 0;
+			owyhee.Toggled += (sender, e) => System.Threading.Interlocked.Increment(ref toggles);
+			TestApp.StopServer();
+			try
+			{
+				TestApp.Invoke(() => owyhee.On = true);
+				TestApp.WaitFor(() => toggles >= 2, "the switch to go back");
+				System.Threading.Thread.Sleep(500);
+				Assert.Equal(2, toggles);
+				Assert.False(TestApp.Invoke(() => owyhee.On));
+			}
+			finally
+			{
+				TestApp.RestartServer();
+			}
+
 			TestApp.Done();
 			TestApp.WaitFor(() => Names().SequenceEqual(new[] { "Owyhee Taproom", "Basque Bean Café" }), "the list sorted by visits");
 			Assert.All(TestApp.Invoke(() => TestApp.MembershipsViewModel.Memberships.ToList()), m => Assert.Empty(m));

@@ -32,6 +32,20 @@ namespace Valnovik.Tests
 			Assert.Equal(expected, TestApp.Invoke(() => viewModel.Notifications.Select(m => m.Notification.Id).ToArray()));
 			Assert.Equal("Basque Bean Café", TestApp.Invoke(() => viewModel.Notifications[0].AppName));
 
+			// The time reads the same on a phone away from UTC.
+			var zone = System.Environment.GetEnvironmentVariable("TZ");
+			System.Environment.SetEnvironmentVariable("TZ", "America/Boise");
+			System.TimeZoneInfo.ClearCachedData();
+			try
+			{
+				Assert.Equal("3 hours ago", TestApp.Invoke(() => viewModel.Notifications[0].DateSent));
+			}
+			finally
+			{
+				System.Environment.SetEnvironmentVariable("TZ", zone);
+				System.TimeZoneInfo.ClearCachedData();
+			}
+
 			TestApp.Invoke(() => viewModel.DeleteItemAsync(viewModel.Notifications[0])).GetAwaiter().GetResult();
 			TestApp.Invoke(() => viewModel.RefreshCommand.Execute(null));
 			TestApp.WaitFor(() => !viewModel.IsRefreshing && viewModel.Notifications.Count == expected.Length - 1, "the refreshed list");

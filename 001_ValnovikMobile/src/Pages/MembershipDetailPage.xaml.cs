@@ -41,10 +41,12 @@ namespace Valnovik.Mobile.Pages
 			await _viewModel.InitializeAsync();
 		}
 
-		protected override void OnDisappearing() 
+		protected override void OnParentSet() 
 		{
-			base.OnDisappearing();
-			MessagingCenter.Send(this, "PageDisappearing");
+			base.OnParentSet();
+			// Sent once the page leaves the navigation stack, not when a page only covers it.
+			if (Parent == null)
+				MessagingCenter.Send(this, "PageDisappearing");
 		}
 
 		protected override void OnSizeAllocated(double width, double height) 

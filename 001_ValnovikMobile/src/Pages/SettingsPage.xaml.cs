@@ -141,29 +141,28 @@ namespace Valnovik.Mobile.Pages
 				var item = i;
 				var cell = new ImageSwitchCell { Source = item.MerchantLogoUrl, Text = item.MerchantName, On = item.IsEnabled };
 
-				// Toggled also fires when cell.On is reverted after a failure, which sends a
-				// second request with the restored value.
-				cell.Toggled += async (obj, args) => await OnNotificationSettingsToggledAsync(cell, item.MerchantId);
+				cell.Toggled += async (obj, args) => await OnNotificationSettingsToggledAsync(cell, item);
 
 				NotificationsSection.Add(cell);
 			}
 		}
 
-		private async Task OnNotificationSettingsToggledAsync(ImageSwitchCell cell, int merchantId)
+		private async Task OnNotificationSettingsToggledAsync(ImageSwitchCell cell, NotificationSettingItemViewModel item)
 		{
-			if (!_hasAppeared)
+			// A switch set back to the accepted value (the revert below) sends nothing.
+			if (!_hasAppeared || cell.On == item.IsEnabled)
 				return;
 
 			try
 			{
-				await _viewModel.SetNotificationsEnabledAsync(merchantId, cell.On);
+				await _viewModel.SetNotificationsEnabledAsync(item.MerchantId, cell.On);
 				Metrics.ReportEvent("Settings: toggled notification settings", new Dictionary<string, string> { { "Value", cell.On.ToString() } });
 			}
 			catch (Exception ex)
 			{
 				Metrics.ReportException(ex);
 				// On failure the switch is flipped back to match the last value that was accepted.
-				cell.On = !cell.On;
+				cell.On = item.IsEnabled;
 			}
 		}
 

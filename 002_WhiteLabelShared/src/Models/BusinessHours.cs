@@ -27,7 +27,6 @@ namespace WhiteLabel.Shared.Models
 	/// </summary>
 	public enum NotificationCategory
 	{
-		General = 0,
 		Rewards = 1,
 		Offers = 2,
 		Events = 3,
