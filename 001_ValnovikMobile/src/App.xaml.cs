@@ -77,11 +77,12 @@ namespace Valnovik.Mobile
             DependencyContainer.Get<IPushService>().Register();
         }
 
-        public void LogOut()
+        public async void LogOut()
         {
             _settings.Reset();
-            // The data reset is not awaited, so the login page may appear before it finishes.
-            Task.Run(DataStore.Reset);
+            // The login page appears once the data reset has finished, so a new session's data is
+            // never emptied by it.
+            await Task.Run(DataStore.Reset);
             this.ShowLoginUi();
         }
 
@@ -157,9 +158,9 @@ namespace Valnovik.Mobile
         private async Task ClaimPointsFromQrAsync(string url)
         {
             var uri = new Uri(url);
-            // Takes the text between the first and second '=' of the query, so "?t=abc" gives
-            // "abc". A query with no '=' throws here.
-            var token = uri.Query.Split(new[] { '=' })[1];
+            // Takes the first query parameter's value, decoded, so "?t=abc&s=1" gives "abc". A query
+            // with no '=' throws here.
+            var token = Uri.UnescapeDataString(uri.Query.Split(new[] { '=', '&' })[1]);
 
             var result = await DependencyContainer.Get<IApiClient>()
                 .ClaimPointsFromQrAsync(token);

@@ -327,15 +327,13 @@ namespace Valnovik.ApiServer
 				return string.IsNullOrEmpty(value) ? null : value;
 			}
 
-			/// <summary>
-			/// The client formats numbers with the device culture, so "43,6" is taken as 43.6 too.
-			/// </summary>
+			/// <summary>A number in the invariant form ("43.6"); any other form is a bad request.</summary>
 			public double? Number(string name)
 			{
 				var value = Query(name);
 				if (value == null)
 					return null;
-				return double.TryParse(value.Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture, out var d) && !double.IsNaN(d)
+				return double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out var d) && !double.IsNaN(d)
 					? d : throw new ApiError(400, $"The value of '{name}' is not a number.");
 			}
 

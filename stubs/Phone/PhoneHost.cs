@@ -23,7 +23,7 @@ namespace Valnovik.Phone
         public static readonly List<string> Alerts = new List<string>();
         /// <summary>Every URI the phone was asked to open (Device.OpenUri, the maps app).</summary>
         public static readonly List<string> OpenedUris = new List<string>();
-        /// <summary>Button texts answering the next alerts/action sheets, in order; empty: Cancel.</summary>
+        /// <summary>Button texts answering the next alerts/action sheets, in order; null dismisses an action sheet; empty: Cancel.</summary>
         public static readonly ConcurrentQueue<string> ScriptedAnswers = new ConcurrentQueue<string>();
         /// <summary>HUD calls: "show: MESSAGE" and "dismissed".</summary>
         public static List<string> HudLog => PhoneHud.Log;

@@ -146,11 +146,12 @@ namespace Valnovik.Phone
 
         static void OnActionSheet(ActionSheetArguments args)
         {
-            string answer = PhoneHost.NextAnswer() ?? args.Cancel;
+            // A scripted null dismisses the sheet without a choice (the back button).
+            string answer = PhoneHost.ScriptedAnswers.TryDequeue(out var scripted) ? scripted : args.Cancel;
             var buttons = args.Buttons?.ToList() ?? new List<string>();
             PhoneHost.Record(PhoneHost.Alerts, $"{args.Title}|{string.Join(",", buttons)}");
             var shown = buttons.Concat(new[] { args.Destruction, args.Cancel }).Where(b => b != null).Select(b => $"[{b}]");
-            Console.WriteLine($"[action sheet] \"{args.Title}\" {string.Join(" ", shown)} -> {answer}");
+            Console.WriteLine($"[action sheet] \"{args.Title}\" {string.Join(" ", shown)} -> {answer ?? "(dismissed)"}");
             UiThread.Post(() => args.SetResult(answer));
         }
     }

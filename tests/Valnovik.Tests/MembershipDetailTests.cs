@@ -32,6 +32,7 @@ namespace Valnovik.Tests
 			TestApp.WaitFor(() => TestApp.TopPage() is RewardsLeaderboardPage, "the leaderboard");
 			TestApp.Invoke(() => Application.Current.MainPage.SendBackButtonPressed());
 			TestApp.WaitFor(() => TestApp.TopPage() == page, "the detail again");
+			Assert.False(TestApp.Invoke(() => TestApp.Main.IsGestureEnabled));
 
 			// The member earns points at the merchant, then pulls to refresh.
 			DependencyContainer.Get<IApiClient>().ClaimPointsFromQrAsync("QR-COFFEE-25").GetAwaiter().GetResult();
@@ -51,6 +52,7 @@ namespace Valnovik.Tests
 			TestApp.Activate(TestApp.Invoke(() => page.ToolbarItems.First()));
 
 			TestApp.WaitFor(() => TestApp.TopPage() is MembershipsPage, "the page to go back");
+			Assert.True(TestApp.Invoke(() => TestApp.Main.IsGestureEnabled));
 			TestApp.WaitFor(() => TestApp.MembershipsViewModel.IsEmpty, "the empty list");
 			Assert.False(TestApp.User(phone).Memberships.ContainsKey(2));
 			Assert.Null(DependencyContainer.Get<IMembershipRepository>().FindMembershipAsync(2).GetAwaiter().GetResult());

@@ -75,6 +75,12 @@ namespace Valnovik.Tests
 			TapCell(settingsPage, "DetailLevelPicker");
 			TestApp.WaitFor(() => !settingsPage.FindByName<SwitchCell>("UpcomingRewardsSwitch").IsEnabled, "the switches disabled at Minimal");
 
+			// A sheet dismissed without a choice (the back button) keeps the value.
+			PhoneHost.Answer(null);
+			TapCell(settingsPage, "DetailLevelPicker");
+			TestApp.Invoke(() => { });
+			Assert.Equal(Strings.Settings_HomeScreen_DetailLevel_Minimal, TestApp.Invoke(() => settingsPage.FindByName<PickerCell>("DetailLevelPicker").CurrentValue));
+
 			// One switch per membership; turning one off reaches the API.
 			TestApp.WaitFor(() => settingsPage.FindByName<TableSection>("NotificationsSection").OfType<ImageSwitchCell>().Count() == 2, "the notification switches");
 			TestApp.Invoke(() => settingsPage.FindByName<TableSection>("NotificationsSection").OfType<ImageSwitchCell>().First(m => m.Text == "Owyhee Taproom").On = false);

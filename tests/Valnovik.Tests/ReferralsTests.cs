@@ -6,6 +6,7 @@ using Valnovik.Mobile.Resources;
 using Valnovik.Mobile.ViewModels;
 using Valnovik.Mobile.Views;
 using Valnovik.Phone;
+using WhiteLabel.Shared.DTOs;
 using Xamarin.Forms;
 using Xunit;
 
@@ -86,6 +87,30 @@ namespace Valnovik.Tests
 				Assert.Contains("/r/1", sent.Message);
 				Assert.Empty(TestApp.Invoke(() => viewModel.Friends.ToList()));
 			});
+		}
+
+		[Fact]
+		public void AProgrammeStartedLater_ShowsAfterPullToRefresh()
+		{
+			TestApp.Init();
+			var view = OpenReferTab(3, out var viewModel);
+			Assert.False(TestApp.Invoke(() => viewModel.HasReferralProgram));
+
+			var merchant = TestApp.State.FindMerchant(3);
+			lock (TestApp.State.Sync)
+				merchant.ReferralIncentives = new ReferralIncentives { MyOffer = "10 points a friend", TheirOffer = "A free pint" };
+			try
+			{
+				var page = TestApp.Invoke(() => TestApp.TopPage());
+				TestApp.Invoke(() => page.FindByName<Refractored.XamForms.PullToRefresh.PullToRefreshLayout>("RefreshLayout").RefreshCommand.Execute(null));
+				TestApp.WaitFor(() => viewModel.MyOffer == "10 points a friend", "the offers");
+				Assert.True(TestApp.Invoke(() => viewModel.HasReferralProgram));
+			}
+			finally
+			{
+				lock (TestApp.State.Sync)
+					merchant.ReferralIncentives = null;
+			}
 		}
 
 		[Fact]

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using Valnovik.Mobile;
 using Valnovik.Mobile.Data;
@@ -68,6 +69,12 @@ namespace Valnovik.Tests
 		{
 			TestApp.StartSignedIn(out _);
 			Environment.SetEnvironmentVariable("VALNOVIK_LOCATION", "43.6150,-116.2023");
+			// A phone whose language writes "43,615": the request still carries "43.615".
+			var comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+			comma.NumberFormat.NumberDecimalSeparator = ",";
+			var uiCulture = TestApp.Invoke(() => CultureInfo.CurrentCulture);
+			CultureInfo.DefaultThreadCurrentCulture = comma;
+			TestApp.Invoke(() => CultureInfo.CurrentCulture = comma);
 			try
 			{
 				var page = OpenSearch(Strings.Memberships_AddActionSheet_Nearby);
@@ -76,11 +83,13 @@ namespace Valnovik.Tests
 				var results = TestApp.Invoke(() => ViewModel(page).Results.ToList());
 				Assert.Equal(new[] { 1, 2, 3 }, results.Select(m => m.MerchantId).ToArray());
 				Assert.True(results[0].Distance < results[1].Distance && results[1].Distance < results[2].Distance);
-				Assert.Equal("0.3 mi", new DistanceConverter().Convert(results[0].Distance, typeof(string), null, System.Globalization.CultureInfo.InvariantCulture));
+				Assert.Equal("0.3 mi", new DistanceConverter().Convert(results[0].Distance, typeof(string), null, CultureInfo.InvariantCulture));
 			}
 			finally
 			{
 				Environment.SetEnvironmentVariable("VALNOVIK_LOCATION", null);
+				CultureInfo.DefaultThreadCurrentCulture = null;
+				TestApp.Invoke(() => CultureInfo.CurrentCulture = uiCulture);
 			}
 		}
 	}

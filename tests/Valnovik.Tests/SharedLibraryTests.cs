@@ -13,7 +13,7 @@ namespace Valnovik.Tests
 			Assert.Equal("United States", CountryCodeUtil.Find("1", "US").Name);
 			Assert.Equal("Canada", CountryCodeUtil.Find("1", "CA").Name);
 			Assert.Equal("1-829", CountryCodeUtil.Find("1-829", "DO").Code);
-			Assert.Throws<ArgumentOutOfRangeException>(() => CountryCodeUtil.Find("999", "US"));
+			Assert.Null(CountryCodeUtil.Find("999", "US"));
 
 			// DO has three codes: the region alone gives one of them, always the first in Values.
 			var dominican = CountryCodeUtil.Find("DO");

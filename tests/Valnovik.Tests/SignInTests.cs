@@ -32,11 +32,14 @@ namespace Valnovik.Tests
 		{
 			TestApp.StartLoggedOut();
 			var phone = TestApp.NewPhoneNumber();
+			var offUiThread = false;
+			TestApp.Invoke(() => ((BindableObject)Login.BindingContext).PropertyChanged += (s, e) => offUiThread |= e.PropertyName == "CanRequestCode" && !UiThread.IsCurrent);
 			Assert.Equal("US", TestApp.Invoke(() => ((Valnovik.Mobile.ViewModels.LoginViewModel)Login.BindingContext).CountryCode.RegionCode));
 
 			Enter(1, phone);
 			TestApp.WaitFor(() => Login.CurrentPage == Login.Children[2], "the code page");
 			Assert.False(TestApp.Invoke(() => Login.FindByName<Button>("RequestCodeButton").IsEnabled));
+			Assert.False(offUiThread);
 
 			Enter(2, PhoneHost.LastCode("1" + phone));
 			TestApp.WaitFor(() => Login.CurrentPage == Login.Children[3], "the profile page");

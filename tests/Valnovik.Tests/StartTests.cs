@@ -20,8 +20,8 @@ namespace Valnovik.Tests
 			Assert.IsType<MembershipsPage>(TestApp.Invoke(() => ((NavigationPage)main.Detail).CurrentPage));
 
 			// IPushService.Register gave the phone a push id, and the app sent it to the API.
-			var pushId = File.ReadAllText(Path.Combine(PhoneHost.DataFolder, "push-id.txt")).Trim();
-			TestApp.WaitFor(() => TestApp.User(phone).PushId == pushId, "the push id on the server");
+			TestApp.WaitFor(() => TestApp.User(phone).PushId != null, "the push id on the server");
+			Assert.Equal(File.ReadAllText(Path.Combine(PhoneHost.DataFolder, "push-id.txt")).Trim(), TestApp.User(phone).PushId);
 		}
 	}
 }

@@ -23,7 +23,7 @@ namespace Valnovik.Mobile.Components
 
             if (newItems.Count > 0)
             {
-                this.OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, newItems));
+                this.OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, newItems.ToList(), Count - newItems.Count));
             }
         }
 

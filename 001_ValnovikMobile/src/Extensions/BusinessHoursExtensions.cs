@@ -69,7 +69,7 @@ namespace Valnovik.Mobile.Extensions
 			var calendarBusinessDays = new List<CalendarBusinessDay>();
 
 			// Need to check for open times starting from 1 day before today (since closing hours might go past midnight)
-			var datesToCheck = Enumerable.Range(-1, 7).Select(i => currentDate.Date.AddDays(i));
+			var datesToCheck = Enumerable.Range(-1, 8).Select(i => currentDate.Date.AddDays(i));
 
 			foreach (var date in datesToCheck)
 			{

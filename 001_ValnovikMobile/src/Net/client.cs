@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Net;
 using System.Net.Http;
 using System.Net.Http.Headers;
@@ -140,9 +141,7 @@ namespace Valnovik.Mobile.Net
 
 		public async Task<RewardsQrResult> ClaimPointsFromQrAsync(string token)
 		{
-			// The token is appended without URL encoding, so it must already be safe to place in a
-			// query string.
-			return await PostAsync<RewardsQrResult>(CreatePathAndQuery("rewards/qr/claim", new { token }, false));
+			return await PostAsync<RewardsQrResult>(CreatePathAndQuery("rewards/qr/claim", new { token }));
 		}
 
 		public async Task SendReferralsAsync(int merchantId, SendReferralsPayload payload)
@@ -167,7 +166,7 @@ namespace Valnovik.Mobile.Net
 				// must not depend on parameter order.
 				foreach (var prop in args.GetType().GetTypeInfo().DeclaredProperties)
 				{
-					var valueString = prop.GetValue(args)?.ToString();
+					var valueString = Convert.ToString(prop.GetValue(args), CultureInfo.InvariantCulture);
 					queryStringBuilder.Append($"&{prop.Name}={(urlEncode ? WebUtility.UrlEncode(valueString) : valueString)}");
 				}
 			}

@@ -44,7 +44,7 @@ namespace Valnovik.Mobile.Pages
 
         private void OnPagePopped( object sender, NavigationEventArgs e )
         {
-            if( Navigation.NavigationStack.Count == 0 )
+            if( Detail.Navigation.NavigationStack.Count == 1 )
             {
                 IsGestureEnabled = true;
             }

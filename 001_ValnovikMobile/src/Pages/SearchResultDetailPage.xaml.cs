@@ -38,10 +38,10 @@ namespace Valnovik.Mobile.Pages
         {
             base.OnAppearing();
 
-            await _viewModel.InitializeAsync();
             // Subscribed only while the page is visible and removed in OnDisappearing, so a hidden
             // page never pops the navigation stack.
             MessagingCenter.Subscribe<IMembershipService, MembershipData>(this, "MembershipAdded", OnMembershipAdded);
+            await _viewModel.InitializeAsync();
         }
 
         protected override void OnDisappearing()

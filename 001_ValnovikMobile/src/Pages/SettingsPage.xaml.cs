@@ -61,7 +61,10 @@ namespace Valnovik.Mobile.Pages
 		protected override async void OnParentSet()
 		{
 			base.OnParentSet();
-			await _viewModel.InitializeAsync();
+			// OnParentSet also fires on removal with a null Parent; settings load only when the
+			// page is attached.
+			if (Parent != null)
+				await _viewModel.InitializeAsync();
 		}
 
 		protected override void OnAppearing()

@@ -146,7 +146,7 @@ namespace Valnovik.Mobile.ViewModels
                     if (!await Run.SafelyAsync (RequestVerificationCodeTask)) { return; }
                 }
 
-                CanRequestCode = false;
+                Device.BeginInvokeOnMainThread (() => CanRequestCode = false);
                 // Returning false makes the timer fire once.
                 Device.StartTimer (TimeSpan.FromSeconds (30), () =>
                 {

@@ -93,6 +93,7 @@ namespace Valnovik.Mobile.ViewModels
                 return;
             }
             
+            HasReferralProgram = true;
             MyOffer = membership.ReferralIncentives.MyOffer;
             TheirOffer = membership.ReferralIncentives.TheirOffer;
             Message = string.Format(Strings.Referrals_SmsBodyFormat, membership.MerchantName, GetReferralLink());

@@ -52,8 +52,9 @@ namespace Valnovik.Mobile.Views
         private async void OnTapped(object sender, EventArgs e)
         {
             string result = await Application.Current.MainPage.DisplayActionSheet(Text, Strings.Common_Cancel, null, Options.ToArray());
-            // Choosing an option whose text equals the cancel caption is treated as cancelling.
-            if (result == Strings.Common_Cancel) return;
+            // Choosing an option whose text equals the cancel caption is treated as cancelling, as
+            // is dismissing the sheet without a choice (null).
+            if (result == null || result == Strings.Common_Cancel) return;
 
             CurrentValue = result;
             // Raised after CurrentValue is stored so handlers read the new choice. It fires even

@@ -22,11 +22,9 @@ namespace WhiteLabel.Shared.Util
 		public static CountryCode Find(string countryCode, string regionCode)
 		{
 			// The probe's name is null, so the match depends only on how CountryCode compares
-			// itself. BinarySearch returns a negative index when nothing matches.
+			// itself. BinarySearch returns a negative index when nothing matches, which gives null.
 			var index = Values.BinarySearch(new CountryCode(countryCode, regionCode, null));
-			// A negative index from a failed search throws ArgumentOutOfRangeException here rather
-			// than returning null.
-			return Values[index];
+			return index >= 0 ? Values[index] : null;
 		}
 
 		/// <summary>
