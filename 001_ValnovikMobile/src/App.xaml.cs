@@ -33,8 +33,8 @@ namespace Valnovik.Mobile
         {
             _settings = DependencyContainer.Get<IAppSettings>();
 
-            MessagingCenter.Subscribe<Application, string>(this, "PushIdAvailable", OnPushIdAvailable);
-            MessagingCenter.Subscribe<Application, PushPayload>(this, "PushNotificationOpened",
+            MessagingCenter.Subscribe<Application, string>(this, Messaging.PushIdAvailable, OnPushIdAvailable);
+            MessagingCenter.Subscribe<Application, PushPayload>(this, Messaging.PushNotificationOpened,
                 (a, p) => HandlePushNotificationOpened(p));
 
             AutoMapperConfig.Initialize();
@@ -165,7 +165,7 @@ namespace Valnovik.Mobile
             var result = await DependencyContainer.Get<IApiClient>()
                 .ClaimPointsFromQrAsync(token);
 
-            MessagingCenter.Send(this, "RefreshRequested");
+            MessagingCenter.Send(this, Messaging.RefreshRequested);
 
             Device.BeginInvokeOnMainThread(() =>
             {

@@ -8,6 +8,7 @@ using System.Linq;
 using System.Text;
 using System.Text.Json;
 using System.Threading.Tasks;
+using Valnovik.Mobile;
 using Valnovik.Mobile.PlatformServices;
 using Valnovik.Mobile.Services;
 using Xamarin.Forms;
@@ -170,7 +171,7 @@ namespace Valnovik.Phone
                 }
                 Console.WriteLine($"[push] registered, push id {id}");
                 Device.BeginInvokeOnMainThread(() =>
-                    MessagingCenter.Send<Application, string>(Application.Current, "PushIdAvailable", id));
+                    MessagingCenter.Send<Application, string>(Application.Current, Messaging.PushIdAvailable, id));
             });
         }
     }

@@ -66,8 +66,8 @@ namespace Valnovik.Phone
                 // A restart: the old app's process is gone, so the phone's messages no longer reach it.
                 if (Application.Current is Application old)
                 {
-                    MessagingCenter.Unsubscribe<Application, string>(old, "PushIdAvailable");
-                    MessagingCenter.Unsubscribe<Application, PushPayload>(old, "PushNotificationOpened");
+                    MessagingCenter.Unsubscribe<Application, string>(old, Messaging.PushIdAvailable);
+                    MessagingCenter.Unsubscribe<Application, PushPayload>(old, Messaging.PushNotificationOpened);
                 }
                 var created = new App();
                 Screen.Attach(created);
@@ -88,7 +88,7 @@ namespace Valnovik.Phone
         public static void OpenNotification(PushPayload payload)
         {
             Console.WriteLine($"[push] notification opened: {payload.Category} app {payload.AppId}");
-            Invoke(() => MessagingCenter.Send<Application, PushPayload>(Application.Current, "PushNotificationOpened", payload));
+            Invoke(() => MessagingCenter.Send<Application, PushPayload>(Application.Current, Messaging.PushNotificationOpened, payload));
         }
 
         /// <summary>Runs on the UI thread and waits for it; exceptions are rethrown here.</summary>

@@ -20,7 +20,7 @@ namespace Valnovik.Mobile.Data
 		{
 			var fileIO = DependencyService.Get<IFileIO>();
 
-			var databasePath = fileIO.GetDefaultFilePath("valnovik.db");
+			var databasePath = fileIO.GetDefaultFilePath(Files.Database);
 			var directory = fileIO.GetPath(databasePath);
 			// SQLite does not create missing directories, so the folder must exist before opening.
 			fileIO.CreateDirectoryIfNotExists(directory);

@@ -46,7 +46,7 @@ namespace Valnovik.Mobile.Pages
 			base.OnParentSet();
 			// Sent once the page leaves the navigation stack, not when a page only covers it.
 			if (Parent == null)
-				MessagingCenter.Send(this, "PageDisappearing");
+				MessagingCenter.Send(this, Messaging.PageDisappearing);
 		}
 
 		protected override void OnSizeAllocated(double width, double height) 

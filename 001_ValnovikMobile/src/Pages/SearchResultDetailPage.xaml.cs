@@ -40,7 +40,7 @@ namespace Valnovik.Mobile.Pages
 
             // Subscribed only while the page is visible and removed in OnDisappearing, so a hidden
             // page never pops the navigation stack.
-            MessagingCenter.Subscribe<IMembershipService, MembershipData>(this, "MembershipAdded", OnMembershipAdded);
+            MessagingCenter.Subscribe<IMembershipService, MembershipData>(this, Messaging.MembershipAdded, OnMembershipAdded);
             await _viewModel.InitializeAsync();
         }
 
@@ -48,7 +48,7 @@ namespace Valnovik.Mobile.Pages
         {
             base.OnDisappearing();
 
-            MessagingCenter.Unsubscribe<IMembershipService, MembershipData>(this, "MembershipAdded");
+            MessagingCenter.Unsubscribe<IMembershipService, MembershipData>(this, Messaging.MembershipAdded);
         }
 
         private void OnLocationsChanged(object sender, NotifyCollectionChangedEventArgs e)

@@ -28,7 +28,7 @@ namespace Valnovik.Mobile.Services
             await _repository.AddMembership(membership);
 
             Device.BeginInvokeOnMainThread(() =>
-                MessagingCenter.Send<IMembershipService, MembershipData>(this, "MembershipAdded", membership));
+                MessagingCenter.Send<IMembershipService, MembershipData>(this, Messaging.MembershipAdded, membership));
         }
 
         public async Task CancelMembershipAsync(int merchantId)
@@ -39,7 +39,7 @@ namespace Valnovik.Mobile.Services
             await _repository.RemoveMembershipAsync(merchantId);
 
             Device.BeginInvokeOnMainThread(() =>
-                MessagingCenter.Send<IMembershipService, int>(this, "MembershipCanceled", merchantId));
+                MessagingCenter.Send<IMembershipService, int>(this, Messaging.MembershipCanceled, merchantId));
         }
     }
 }

@@ -15,7 +15,7 @@ namespace Valnovik.Mobile.ViewModels
 		{
 			Membership = membership;
 
-			MessagingCenter.Subscribe<MembershipDetailViewModel, MembershipData> (this, "MembershipUpdated",
+			MessagingCenter.Subscribe<MembershipDetailViewModel, MembershipData> (this, Messaging.MembershipUpdated,
 				OnMembershipUpdatedReceived);
 		}
 
@@ -25,7 +25,7 @@ namespace Valnovik.Mobile.ViewModels
 		/// </summary>
 		public void CleanUp ()
 		{
-			MessagingCenter.Unsubscribe<MembershipDetailViewModel, MembershipData> (this, "MembershipUpdated");
+			MessagingCenter.Unsubscribe<MembershipDetailViewModel, MembershipData> (this, Messaging.MembershipUpdated);
 		}
 
 		protected abstract void OnMembershipUpdated (MembershipData membership);

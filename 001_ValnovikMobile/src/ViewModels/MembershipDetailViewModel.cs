@@ -42,7 +42,7 @@ namespace Valnovik.Mobile.ViewModels
             _refreshRemote = refreshRemote;
 
             // Falls back to the "PlaceDefault" image when the merchant has no medium logo.
-            LogoUrl = Membership.MerchantLogoUrls.Medium ?? "PlaceDefault";
+            LogoUrl = Membership.MerchantLogoUrls.Medium ?? Images.PlaceDefault;
         }
 
         protected override Task LoadLocalAsync()
@@ -61,7 +61,7 @@ namespace Valnovik.Mobile.ViewModels
             // broadcast so the list page can swap in the new entry.
             Membership = await _apiClient.GetMembershipDataAsync(Membership.MerchantId);
             await _repo.UpdateMembershipAsync(Membership);
-            MessagingCenter.Send(this, "MembershipUpdated", Membership);
+            MessagingCenter.Send(this, Messaging.MembershipUpdated, Membership);
         }
 
         public async Task CancelMembershipAsync()

@@ -38,11 +38,11 @@ namespace Valnovik.Mobile.ViewModels
             // IsEmpty tracks every change to the collection, including Replace and Remove.
             Memberships.CollectionChanged += OnMembershipsChanged;
 
-            MessagingCenter.Subscribe<IMembershipService, MembershipData>(this, "MembershipAdded", OnMembershipAdded);
-            MessagingCenter.Subscribe<IMembershipService, int>(this, "MembershipCanceled", OnMembershipCanceled);
-            MessagingCenter.Subscribe<MembershipDetailViewModel, MembershipData>(this, "MembershipUpdated", OnMembershipUpdated);
-            MessagingCenter.Subscribe<App>(this, "RefreshRequested", OnRefreshRequested);
-            MessagingCenter.Subscribe<App>(this, "SettingsChanged", OnSettingsChanged);
+            MessagingCenter.Subscribe<IMembershipService, MembershipData>(this, Messaging.MembershipAdded, OnMembershipAdded);
+            MessagingCenter.Subscribe<IMembershipService, int>(this, Messaging.MembershipCanceled, OnMembershipCanceled);
+            MessagingCenter.Subscribe<MembershipDetailViewModel, MembershipData>(this, Messaging.MembershipUpdated, OnMembershipUpdated);
+            MessagingCenter.Subscribe<App>(this, Messaging.RefreshRequested, OnRefreshRequested);
+            MessagingCenter.Subscribe<App>(this, Messaging.SettingsChanged, OnSettingsChanged);
         }
 
         protected override async Task LoadLocalAsync()

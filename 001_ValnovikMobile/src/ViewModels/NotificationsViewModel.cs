@@ -84,7 +84,7 @@ namespace Valnovik.Mobile.ViewModels
                         .OrderByDescending(a => a.n.DateSent)
                         .Select(a => new NotificationItemViewModel(a.n)
                         {
-                            LogoUrl = a.m.MerchantLogoUrls.Small ?? "PlaceDefault",
+                            LogoUrl = a.m.MerchantLogoUrls.Small ?? Images.PlaceDefault,
                             AppName = a.m.MerchantName
                         })
                         .ToList();

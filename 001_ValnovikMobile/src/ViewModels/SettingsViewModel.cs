@@ -116,7 +116,7 @@ namespace Valnovik.Mobile.ViewModels
             _settings.ShowUpcomingRewards = ShowUpcomingRewards;
             _settings.ShowReferralOffers = ShowReferralOffers;
 
-            MessagingCenter.Send(App.Current, "SettingsChanged");
+            MessagingCenter.Send(App.Current, Messaging.SettingsChanged);
         }
     }
 

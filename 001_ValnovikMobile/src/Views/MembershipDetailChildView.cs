@@ -14,7 +14,7 @@ namespace Valnovik.Mobile.Views
         public MembershipDetailChildView()
         {
             // The subscription holds this view until the parent page sends "PageDisappearing".
-            MessagingCenter.Subscribe<MembershipDetailPage>(this, "PageDisappearing", OnParentPageDisappearing);
+            MessagingCenter.Subscribe<MembershipDetailPage>(this, Messaging.PageDisappearing, OnParentPageDisappearing);
         }
 
         public virtual void OnAppearing()
@@ -29,7 +29,7 @@ namespace Valnovik.Mobile.Views
         {
             // Unsubscribing first means a second "PageDisappearing" message never reaches this
             // view, so CleanUp and Release run once per subscription.
-            MessagingCenter.Unsubscribe<MembershipDetailPage>(this, "PageDisappearing");
+            MessagingCenter.Unsubscribe<MembershipDetailPage>(this, Messaging.PageDisappearing);
 
             ViewModel.CleanUp();
 
