@@ -9,10 +9,6 @@ namespace Plugin.Geolocator.Abstractions
 		public double Latitude { get; set; }
 		public double Longitude { get; set; }
 
-		public Position()
-		{
-		}
-
 		public Position(double latitude, double longitude)
 		{
 			Latitude = latitude;

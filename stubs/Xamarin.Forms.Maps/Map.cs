@@ -89,7 +89,6 @@ namespace Xamarin.Forms.Maps
 		const double MetersPerMile = 1609.344;
 
 		public double Meters { get; }
-		public double Miles => Meters / MetersPerMile;
 
 		public Distance(double meters)
 		{
