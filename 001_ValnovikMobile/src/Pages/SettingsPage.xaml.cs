@@ -138,10 +138,8 @@ namespace Valnovik.Mobile.Pages
 				return;
 			}
 
-			foreach (var i in _viewModel.NotificationSettings)
+			foreach (var item in _viewModel.NotificationSettings)
 			{
-				// Local copy so each Toggled handler captures its own item.
-				var item = i;
 				var cell = new ImageSwitchCell { Source = item.MerchantLogoUrl, Text = item.MerchantName, On = item.IsEnabled };
 
 				cell.Toggled += async (obj, args) => await OnNotificationSettingsToggledAsync(cell, item);

@@ -55,7 +55,7 @@ namespace Valnovik.Mobile.Views
                 DeviceHelper.BeginInvokeOnMainThreadDelayed(() =>
                 {
                     // Assumes this view sits inside a ScrollView; without one the ancestor lookup
-                    // gives nothing to scroll.
+                    // returns null and this call throws.
                     this.GetFirstAncestorOfType<ScrollView>().ScrollToAsync(SendButton, ScrollToPosition.Start, true);
                     EnableStep2(true);
                 }, 500);
@@ -65,7 +65,7 @@ namespace Valnovik.Mobile.Views
         void EnableStep2 (bool enable)
         {
             Step2.IsEnabled = enable;
-            Step2.FadeTo(enable ? 1.0f : 0.5f, 250);
+            Step2.FadeTo(enable ? 1 : 0.5, 250);
         }
 
         public void OnChooseFriends (object sender, EventArgs e)
