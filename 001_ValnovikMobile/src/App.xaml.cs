@@ -113,27 +113,27 @@ namespace Valnovik.Mobile
             Device.BeginInvokeOnMainThread(() =>
             {
                 // While the login page is shown, opened notifications are dropped.
-                if (MainPage is MainPage nav)
+                if (MainPage is MainPage mainPage)
                 {
                     // Only the top modal is closed before the new page is shown.
-                    if (nav.Navigation.ModalStack.Any())
+                    if (mainPage.Navigation.ModalStack.Any())
                     {
-                        nav.Navigation.PopModalAsync(false);
+                        mainPage.Navigation.PopModalAsync(false);
                     }
 
-                    nav.Detail.Navigation.PopToRootAsync(false);
+                    mainPage.Detail.Navigation.PopToRootAsync(false);
 
                     if (payload.Category == NotificationCategory.MemberEvent)
                     {
                         var page = new NotificationsPage();
-                        nav.Navigation.PushModalAsync(page.AsNavigationModal());
+                        mainPage.Navigation.PushModalAsync(page.AsNavigationModal());
                     }
                     else
                     {
                         // Assumes Detail is a NavigationPage whose root is a MembershipsPage, or
                         // the cast throws. The pop above only starts the animation-free pop, so it
                         // does not wait for it.
-                        var memberships = ((MembershipsPage)((NavigationPage)nav.Detail).CurrentPage);
+                        var memberships = (MembershipsPage)((NavigationPage)mainPage.Detail).CurrentPage;
                         memberships.OnPushNotificationOpened(payload);
                     }
                 }
@@ -145,7 +145,7 @@ namespace Valnovik.Mobile
             Task.Run(async () =>
             {
                 // Disposing the HUD closes it even when the claim fails.
-                using (var hud = new HudHelper())
+                using (new HudHelper())
                 {
                     await Run.SafelyAsync(async () =>
                     {

@@ -83,7 +83,7 @@ namespace Valnovik.Tests
 			Enter(1, phone);
 			TestApp.WaitFor(() => Login.CurrentPage == Login.Children[2], "the code page");
 
-			Click("ContinueButton2");
+			Click("VerificationCodeContinueButton");
 			TestApp.WaitFor(() => TestApp.LastAlert()?.EndsWith(Strings.Error_VerificationCodeNotEntered) == true, "the empty code alert");
 
 			var wrong = PhoneHost.LastCode("1" + phone) == "0000" ? "1111" : "0000";

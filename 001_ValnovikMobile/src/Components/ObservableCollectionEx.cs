@@ -52,19 +52,19 @@ namespace Valnovik.Mobile.Components
         /// </summary>
         public void Update(IList<T> items, IEqualityComparer<T> comparer)
         {
-            var orignalItems = this.Items.ToList();
+            var originalItems = this.Items.ToList();
 
-            foreach (var item in orignalItems.Except(items, comparer).ToList())
+            foreach (var item in originalItems.Except(items, comparer).ToList())
             {
                 base.Remove(item);
             }
 
-            foreach (var item in items.Except(orignalItems, comparer).ToList())
+            foreach (var item in items.Except(originalItems, comparer).ToList())
             {
                 this.Add(item);
             }
 
-            var updatedItems = items.Intersect(orignalItems, comparer).ToList();
+            var updatedItems = items.Intersect(originalItems, comparer).ToList();
 
             foreach (var updatedItem in updatedItems)
             {

@@ -25,8 +25,7 @@ namespace Valnovik.Mobile.Data
 			// SQLite does not create missing directories, so the folder must exist before opening.
 			fileIO.CreateDirectoryIfNotExists(directory);
 
-			var dataStore = new DataStore(databasePath, false);
-			return dataStore;
+			return new DataStore(databasePath, false);
 		}
 
 		private class TableData
@@ -45,13 +44,13 @@ namespace Valnovik.Mobile.Data
 
 			await dataStore.RunInTransactionAsync(conn =>
 			{
-				 var query = conn.Query<TableData>("SELECT tbl_name FROM sqlite_master WHERE TYPE = 'table'");
+				 var tables = conn.Query<TableData>("SELECT tbl_name FROM sqlite_master WHERE TYPE = 'table'");
 
-				foreach (var tableRow in query)
+				foreach (var table in tables)
 				{
 					// Names are bracket-quoted with any "]" doubled, so unusual table names still
 					// form valid SQL.
-					conn.Execute($"DELETE FROM [{tableRow.tbl_name?.Replace("]", "]]")}]");
+					conn.Execute($"DELETE FROM [{table.tbl_name?.Replace("]", "]]")}]");
 				}
 			});
 		}

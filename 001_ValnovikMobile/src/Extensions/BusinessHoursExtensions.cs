@@ -29,15 +29,15 @@ namespace Valnovik.Mobile.Extensions
 			var calendarBusinessDays = GetCalendarBusinessDays(businessHours.ToList(), currentDate);
 			// Periods are in date order, so the first one still ending at or after now is the
 			// current or next one.
-			var lastCalendarBusinessDay = calendarBusinessDays.FirstOrDefault(m => m.Close >= currentDate);
+			var nextCalendarBusinessDay = calendarBusinessDays.FirstOrDefault(m => m.Close >= currentDate);
 
-			if (lastCalendarBusinessDay == null)
+			if (nextCalendarBusinessDay == null)
 			{
 				return Resources.Strings.Locations_Closed;
 			}
 
-			var localOpenTime = lastCalendarBusinessDay.Open;
-			var localCloseTime = lastCalendarBusinessDay.Close;
+			var localOpenTime = nextCalendarBusinessDay.Open;
+			var localCloseTime = nextCalendarBusinessDay.Close;
 
 			if (localOpenTime <= currentDate)
 			{

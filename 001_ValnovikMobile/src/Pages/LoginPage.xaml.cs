@@ -48,7 +48,7 @@ namespace Valnovik.Mobile.Pages
             if (propertyName == nameof(CurrentPage) && CurrentPage != null && CurrentPage != BackgroundPage)
             {
                 ContentPage page = CurrentPage;
-                await page.FadeTo(0D, 250U, Easing.SpringOut);
+                await page.FadeTo(0, 250, Easing.SpringOut);
                 page.IsVisible = false;
             }
 
@@ -64,7 +64,7 @@ namespace Valnovik.Mobile.Pages
             if (propertyName == nameof(CurrentPage))
             {
                 CurrentPage.IsVisible = true;
-                CurrentPage.FadeTo(1.0D, 250U, Easing.SpringIn);
+                CurrentPage.FadeTo(1, 250, Easing.SpringIn);
             }
 
             base.OnPropertyChanged(propertyName);
@@ -80,7 +80,7 @@ namespace Valnovik.Mobile.Pages
             // Scope disables the button for the whole request and re-enables it on dispose, even
             // when the request throws, which blocks double taps. The Entry's Completed event
             // bypasses this guard.
-            using (new Scope(() => { ContinueButton1.IsEnabled = false; }, () => { ContinueButton1.IsEnabled = true; }))
+            using (new Scope(() => { PhoneNumberContinueButton.IsEnabled = false; }, () => { PhoneNumberContinueButton.IsEnabled = true; }))
             {
                 await _viewModel.RequestVerificationCode();
             }
@@ -112,7 +112,7 @@ namespace Valnovik.Mobile.Pages
 
         private async void ValidateVerificationCode(object sender, EventArgs e)
         {
-            using (new Scope(() => { ContinueButton2.IsEnabled = false; }, () => { ContinueButton2.IsEnabled = true; }))
+            using (new Scope(() => { VerificationCodeContinueButton.IsEnabled = false; }, () => { VerificationCodeContinueButton.IsEnabled = true; }))
             {
                 await _viewModel.ValidateVerificationCode();
             }

@@ -20,12 +20,12 @@ namespace Valnovik.Mobile.Pages
                 Master.Icon = "Hamburger";
             }
 
-            var p = new NavigationPage(new MembershipsPage());
+            var navigationPage = new NavigationPage(new MembershipsPage());
             // The handlers go on the detail NavigationPage, so the swipe gesture follows its
             // stack.
-            p.Pushed += OnPagePushed;
-            p.Popped += OnPagePopped;
-            Detail = p;
+            navigationPage.Pushed += OnPagePushed;
+            navigationPage.Popped += OnPagePopped;
+            Detail = navigationPage;
 
             Hud.SetOptions( new HudOptions
             {

@@ -16,7 +16,7 @@ namespace Valnovik.Mobile.Pages
 	{
 		double _headerHeight;
 		int _tabIndex;
-		readonly Grid _grid;
+		readonly Grid _tabGrid;
 		readonly MembershipDetailViewModel _viewModel;
 
 		public MembershipDetailPage(MembershipData membership, int tabIndex, bool refreshRemote) 
@@ -25,7 +25,7 @@ namespace Valnovik.Mobile.Pages
 			SetHeaderConstraints();
 
 			_tabIndex = tabIndex;
-			_grid = new Grid { Padding = new Thickness(0, 15) };
+			_tabGrid = new Grid { Padding = new Thickness(0, 15) };
 			_viewModel = DependencyContainer.Get<MembershipDetailViewModel>(new { handler = new PageViewModelHandler(this), membership, refreshRemote });
 			RefreshLayout.BindingContext = BindingContext = _viewModel;
 
@@ -77,7 +77,7 @@ namespace Valnovik.Mobile.Pages
 			var offset = Scroll.ScrollY;
 			// Scale falls linearly with scroll: with a 200-high header, offset 50 gives
 			// (200-50)/200 = 0.75, and at offset 200 the logo reaches scale and opacity 0.
-			var scale = ((_headerHeight - offset) / _headerHeight);
+			var scale = (_headerHeight - offset) / _headerHeight;
 
 			if (offset > 0) 
 			{
@@ -101,7 +101,7 @@ namespace Valnovik.Mobile.Pages
 		{
 			// OnSizeAllocated runs on every layout pass, so tabs are built only once; later
 			// resizes keep the first scroll-or-fit choice.
-			if (_grid.Children.Count > 0)
+			if (_tabGrid.Children.Count > 0)
 				return;
 
 			var tabs = new TabData[] 
@@ -113,34 +113,34 @@ namespace Valnovik.Mobile.Pages
 				new TabData { Image = "Info", Text = Strings.MerchantDetails_TabInfo, Content = new InfoView(_viewModel.Membership) },
 			};
 
-			foreach (var item in tabs.Select((tab, i) => new { tab, i })) 
+			foreach (var item in tabs.Select((tab, i) => new { data = tab, index = i })) 
 			{
-				var tab = new Views.TabItem
+				var tabItem = new Views.TabItem
 				{
-					Image = item.tab.Image,
-					Text = item.tab.Text,
+					Image = item.data.Image,
+					Text = item.data.Text,
 					IsSelected = false
 				};
 
-				// item.i is captured per loop iteration, so each tab selects its own index.
-				tab.Tapped += (sender, args) => SelectTab(item.i, true);
+				// item.index is captured per loop iteration, so each tab selects its own index.
+				tabItem.Tapped += (sender, args) => SelectTab(item.index, true);
 
-				_grid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
-				_grid.Children.Add(tab, item.i, 0);
+				_tabGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
+				_tabGrid.Children.Add(tabItem, item.index, 0);
 
-				TabContent.Children.Add(item.tab.Content);
+				TabContent.Children.Add(item.data.Content);
 			}
 
 			// Each tab is budgeted 40 units, so five tabs need 200; on a narrower page the tab row
 			// scrolls horizontally instead.
-			var width = tabs.Length * 40;
-			if (Width < width)
+			var minimumWidth = tabs.Length * 40;
+			if (Width < minimumWidth)
 			{
-				Tabs.Content = new ScrollView { Orientation = ScrollOrientation.Horizontal, Content = _grid };
+				Tabs.Content = new ScrollView { Orientation = ScrollOrientation.Horizontal, Content = _tabGrid };
 			}
 			else
 			{
-				Tabs.Content = _grid;	
+				Tabs.Content = _tabGrid;	
 			}
 
 			// _tabIndex still holds the constructor value here, so deselecting it and selecting it
@@ -150,7 +150,7 @@ namespace Valnovik.Mobile.Pages
 
 		void SelectTab(int tabIndex, bool userInitiated) 
 		{
-			var children = _grid.Children.Cast<Views.TabItem>().ToList();
+			var children = _tabGrid.Children.Cast<Views.TabItem>().ToList();
 
 			// _tabIndex must be a valid tab index before this, or the deselect throws; the same
 			// holds for the tabIndex passed in.

@@ -54,17 +54,17 @@ namespace Valnovik.Mobile.ViewModels
             var allRewards = Membership.Rewards.Items.OrderBy(m => m.PointsRequired).ToList();
             // allRewards is sorted ascending, so these rewards form its leading run. The Skip
             // below depends on that.
-            var sortedUnobtainedRewards = allRewards.Where(m => m.PointsRequired <= Membership.Rewards.PointBalance).ToList();
+            var sortedAffordableRewards = allRewards.Where(m => m.PointsRequired <= Membership.Rewards.PointBalance).ToList();
 
-            AddRange(sortedUnobtainedRewards.Select(CreateRewardSubItem));
+            AddRange(sortedAffordableRewards.Select(CreateRewardSubItem));
 
-            //Conditional to add next reward item.  returns first of allRewards that isn't contained in sortedUnobtainedRewards
+            //Conditional to add next reward item.  returns first of allRewards that isn't contained in sortedAffordableRewards
             if (_showUpcomingRewards)
             {
                 // Example: with a balance of 120 and costs of 50, 100, 150 and 200, two rewards
                 // pass the filter, so Skip(2) yields the 150 reward. This is null when no reward
                 // costs more than the balance.
-                var nextReward = allRewards.Skip(sortedUnobtainedRewards.Count).Take(1).FirstOrDefault();
+                var nextReward = allRewards.Skip(sortedAffordableRewards.Count).Take(1).FirstOrDefault();
                 if (nextReward != null)
                 {
                     Add(CreateNextRewardSubItem(nextReward));
@@ -129,9 +129,9 @@ namespace Valnovik.Mobile.ViewModels
 
         private MembershipSubItemViewModel CreateEventSubItem(Event @event)
         {
-            var isStarted = @event.StartDate > DateTime.UtcNow;
+            var isUpcoming = @event.StartDate > DateTime.UtcNow;
             string detailText;
-            if (isStarted)
+            if (isUpcoming)
             {
                 detailText = string.Format(Strings.Memberships_Event_StartFormat, (DateTime.UtcNow - @event.StartDate).Humanize());
             }

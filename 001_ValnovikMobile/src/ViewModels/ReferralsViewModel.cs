@@ -138,7 +138,7 @@ namespace Valnovik.Mobile.ViewModels
                 var phoneNumbers = await GetPhoneNumbersAsync();
                 // RemoveAll returns how many entries it dropped, so phoneNumbers holds only valid
                 // numbers from here on.
-                var invalidPhoneNumbers = phoneNumbers.RemoveAll(m => !m.IsValidNumber);
+                var invalidPhoneNumberCount = phoneNumbers.RemoveAll(m => !m.IsValidNumber);
 
                 // This covers both an empty friend list and a list where every number is invalid.
                 if (!phoneNumbers.Any())
@@ -148,7 +148,7 @@ namespace Valnovik.Mobile.ViewModels
                     return;
                 }
 
-                if (invalidPhoneNumbers > 0)
+                if (invalidPhoneNumberCount > 0)
                 {
                     // Busy is cleared while the question is open and set again below only if the
                     // member continues.
@@ -202,12 +202,10 @@ namespace Valnovik.Mobile.ViewModels
             {
                 // Numbers without a leading '+' are read as belonging to the member's own country.
                 var defaultRegionCode = PhoneNumberUtil.GetRegionCode(_settings.UserCountryCode);
-                var result = Friends
+                return Friends
                     .Select(m => Regex.Replace(m.PhoneNumbers.First().Value, @"[^0-9+]", ""))
                     .Select(m => PhoneNumberUtil.Parse(m, defaultRegionCode))
                     .ToList();
-
-                return result;
             });
         }
 

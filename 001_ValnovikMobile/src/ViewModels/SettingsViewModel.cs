@@ -81,9 +81,9 @@ namespace Valnovik.Mobile.ViewModels
 
         protected override async Task LoadRemoteAsync()
         {
-            var settings = await _apiClient.GetNotificationSettingsAsync();
+            var notificationSettings = await _apiClient.GetNotificationSettingsAsync();
 
-            var items = (settings?.Merchants ?? new List<MerchantNotificationSetting>())
+            var items = (notificationSettings?.Merchants ?? new List<MerchantNotificationSetting>())
                 .OrderBy(m => m.MerchantName)
                 .Select(m => new NotificationSettingItemViewModel(m))
                 .ToList();

@@ -31,10 +31,9 @@ namespace Valnovik.Mobile.Views
             // Every change rebuilds the whole list, so items are never duplicated; an empty
             // collection leaves no children.
             EventsList.Children.Clear();
-            foreach (var actionViewModel in ViewModel.Events)
+            foreach (var eventViewModel in ViewModel.Events)
             {
-                var actionView = new EventItemView(actionViewModel);
-                EventsList.Children.Add(actionView);
+                EventsList.Children.Add(new EventItemView(eventViewModel));
             }
         }
     }
