@@ -1,5 +1,5 @@
 // Stand-in for the customer web API that can't be had here: the endpoints of
-// 001_ValnovikMobile/src/Net/client.cs under "api/customer/", served from the in-memory Store.
+// Valnovik.Mobile/src/Net/ApiClient.cs under "api/customer/", served from the in-memory Store.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
